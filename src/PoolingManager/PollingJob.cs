@@ -1,0 +1,14 @@
+using Quartz;
+
+namespace IxreNex.SATWebServices.PoolingManager
+{
+	/// <summary>
+	/// Job run by the polling trigger; its Execute currently does nothing.
+	/// </summary>
+	public class PollingJob : IJob
+	{
+		public void Execute(IJobExecutionContext context)
+		{
+		}
+	}
+}
