@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Quartz;
 
 namespace IxreNex.SATWebServices.PoolingManager
@@ -7,8 +8,9 @@ namespace IxreNex.SATWebServices.PoolingManager
 	/// </summary>
 	public class PollingJob : IJob
 	{
-		public void Execute(IJobExecutionContext context)
+		public Task Execute(IJobExecutionContext context)
 		{
+			return Task.CompletedTask;
 		}
 	}
 }

@@ -17,7 +17,7 @@ namespace IxreNex.SATWebServices.QueryProvider
 		DateTimeOffset _startDateTime;
 		public WSSATCFDI()
 		{
-			_scheduler = StdSchedulerFactory.GetDefaultScheduler();
+			_scheduler = StdSchedulerFactory.GetDefaultScheduler().Result;
 			_startDateTime = new DateTimeOffset(DateTime.Now);
 		}
 		public void Polling(string parameters)
@@ -25,13 +25,13 @@ namespace IxreNex.SATWebServices.QueryProvider
 			// Parameters are JSON such as {"minutes":5}; a missing field stays 0.
 			var dataParams = new { minutes = 0 };
 			var dataParam = JsonConvert.DeserializeAnonymousType(parameters, dataParams);
-			_scheduler.Start();
+			_scheduler.Start().Wait();
 			IJobDetail job = JobBuilder.Create<PollingJob>()
 				.Build();
 			// A 0-minute interval makes Quartz reject the trigger. Each call schedules another job
 			// that repeats forever.
 			ITrigger trigger = TriggerBuilder.Create().StartAt(_startDateTime).WithSimpleSchedule(t => t.WithIntervalInMinutes(dataParam.minutes).RepeatForever()).Build();
-			_scheduler.ScheduleJob(job, trigger);
+			_scheduler.ScheduleJob(job, trigger).Wait();
 		}
 		public RequestResponse Request(string parameters)
 		{
