@@ -10,6 +10,7 @@ namespace IxreNex.SATWebServices.Config
         {
             // Mapper.Initialize sets AutoMapper's static global configuration, and calling it
             // again replaces that configuration.
+            Mapper.Reset();
             Mapper.Initialize(cfg => cfg.AddProfile<AutoMapperProfile>());
         }
     }

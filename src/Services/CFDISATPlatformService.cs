@@ -105,13 +105,13 @@ namespace IxreNex.SATWebServices.Services
 					{
 						filename = filename.Replace("<tag>", "metadata");
 						ext = "json";
-						files.Add(destpath + "\\" + filename + "." + ext);
+						files.Add(System.IO.Path.Combine(destpath, filename + "." + ext));
 					}
 					if (r.Contains(".zip"))
 					{
 						filename = filename.Replace("<tag>", "documents_");
 						ext = "zip";
-						files.Add(destpath + "\\" + filename + "." + ext);
+						files.Add(System.IO.Path.Combine(destpath, filename + "." + ext));
 					}
 
 					FileDownloader downloader = new FileDownloader();
