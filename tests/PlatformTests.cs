@@ -31,6 +31,8 @@ namespace IxreNex.SATWebServices.Tests
 	public class PlatformTests : IClassFixture<PlatformFixture>
 	{
 		private readonly Manager _manager = new Manager();
+		private readonly string _temp = TestFiles.NewFolder("temp");
+		private readonly string _dest = TestFiles.NewFolder("dest");
 
 		private string Send(string type, int year)
 		{
@@ -43,14 +45,14 @@ namespace IxreNex.SATWebServices.Tests
 			}).OperationID;
 		}
 
-		private List<Entities.Metadata> Download(string id, string dest, Action<long> refreshAction = null)
+		private List<Entities.Metadata> Download(string id, Action<long> refreshAction = null)
 		{
 			return _manager.DownloadRequest(new CfdiDownloadDto
 			{
 				Rfc = "AAA010101AAA",
 				IdRequest = id,
-				TempPath = TestFiles.NewFolder("temp"),
-				DestPath = dest
+				TempPath = _temp,
+				DestPath = _dest
 			}, refreshAction);
 		}
 
@@ -71,7 +73,7 @@ namespace IxreNex.SATWebServices.Tests
 		public void DownloadRequest_OfMetadata_GivesTheMatchingCfdi()
 		{
 			long received = 0;
-			var metadata = Download(Send("Metadata", 2024), TestFiles.NewFolder("dest"), bytes => received = bytes);
+			var metadata = Download(Send("Metadata", 2024), bytes => received = bytes);
 			Assert.Equal(new[] { "11111111-1111-1111-1111-111111111111", "22222222-2222-2222-2222-222222222222" },
 				metadata.Select(m => m.Uuid).OrderBy(u => u));
 			var issued = metadata.Single(m => m.RfcEmisor == "AAA010101AAA");
@@ -82,17 +84,16 @@ namespace IxreNex.SATWebServices.Tests
 		[Fact]
 		public void DownloadRequest_OfCfdi_PutsTheXmlInDestPath()
 		{
-			string dest = TestFiles.NewFolder("dest");
-			Assert.Empty(Download(Send("CFDI", 2024), dest));
+			Assert.Empty(Download(Send("CFDI", 2024)));
 			Assert.Equal(new[] { "11111111-1111-1111-1111-111111111111.xml", "22222222-2222-2222-2222-222222222222.xml" },
-				Directory.GetFiles(dest).Select(Path.GetFileName).OrderBy(f => f));
-			Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(Path.GetTempPath(), "satws-tests", "temp")));
+				Directory.GetFiles(_dest).Select(Path.GetFileName).OrderBy(f => f));
+			Assert.Empty(Directory.GetFileSystemEntries(_temp));
 		}
 
 		[Fact]
 		public void DownloadRequest_OfUnknownId_Throws()
 		{
-			var e = Assert.Throws<Exception>(() => Download(Guid.NewGuid().ToString(), TestFiles.NewFolder("dest")));
+			var e = Assert.Throws<Exception>(() => Download(Guid.NewGuid().ToString()));
 			Assert.Contains("404", e.Message);
 		}
 	}
