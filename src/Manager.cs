@@ -93,13 +93,14 @@ namespace IxreNex.SATWebServices
 			string decryptedPass = string.Empty;
 			try
 			{
-				// If decryption fails or the decrypted password does not validate, the catch
-				// treats the value as plain text. A validation failure there is not caught, so bad
-				// certificates or passwords throw to the caller before anything is saved.
+				// If decryption fails or the decrypted password is wrong, the catch treats the value
+				// as plain text; any other check that fails reaches the caller as it is. A validation
+				// failure there is not caught, so bad certificates or passwords throw to the caller
+				// before anything is saved.
 				decryptedPass = EncryptAndDecrypt.Decrypt(fiel.Password);
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, decryptedPass);
 			}
-			catch (Exception)
+			catch (Exception e) when (!(e is CommonException ce) || ce.Code == 220504)
 			{
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, fiel.Password);
 				cryptPassword = EncryptAndDecrypt.Encrypt(fiel.Password);
@@ -161,7 +162,7 @@ namespace IxreNex.SATWebServices
 				decryptedPass = EncryptAndDecrypt.Decrypt(fiel.Password);
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, decryptedPass);
 			}
-			catch (Exception)
+			catch (Exception e) when (!(e is CommonException ce) || ce.Code == 220504)
 			{
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, fiel.Password);
 				cryptPassword = EncryptAndDecrypt.Encrypt(fiel.Password);

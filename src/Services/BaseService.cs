@@ -11,24 +11,30 @@ namespace IxreNex.SATWebServices.Services
 	/// </summary>
 	public class BaseService
 	{
+		private static readonly object tokenLock = new object();
+
 		protected CfdiDownloadParameter CfdiDownloadParameter { get; set; }
 
 		public T Execute<T>(Func<T> action, TokenDto request)
 		{
 			string token = string.Empty;
-			// Sets a static RFC, so concurrent calls for different taxpayers share this value.
-			AppKeyGenerator.Rfc = request.Rfc;
+			// The RFC is static and shared by concurrent calls, so it is set and its token read under
+			// one lock: a call for another taxpayer cannot change it in between.
+			lock (tokenLock)
+			{
+				AppKeyGenerator.Rfc = request.Rfc;
+				// token is always empty here, so the token always comes from AppKeyGenerator.
+				if (string.IsNullOrEmpty(token))
+				{
+					token = AppKeyGenerator.Token;
+				}
+			}
 			// Throws NullReferenceException if either app setting is missing from configuration.
 			request.UrlCertificate = ConfigurationManager.AppSettings["urlplatformservicescertificate"].ToString();
 			request.Url = ConfigurationManager.AppSettings["urlplatformservicescfdi"].ToString();
 			try
 			{
 
-				// token is always empty here, so the token always comes from AppKeyGenerator.
-				if (string.IsNullOrEmpty(token))
-				{
-					token = AppKeyGenerator.Token;
-				}
 				request.Token = token;
 				CfdiDownloadParameter = new CfdiDownloadParameter()
 				{

@@ -50,7 +50,7 @@ namespace IxreNex.SATWebServices.Entities.CFDIDownload
         /// <summary>
         /// CFDI Amount
         /// </summary>
-        public int Amount { get; set; }
+        public decimal Amount { get; set; }
 
         /// <summary>
         /// Effect of the CFDI
@@ -90,8 +90,7 @@ namespace IxreNex.SATWebServices.Entities.CFDIDownload
         /// <summary>
         /// The date fields here, Timestamp included, are non-nullable DateTime. A date that was
         /// never set reads as DateTime.MinValue, so a missing cancellation or deletion date cannot
-        /// be told apart from that value. Amount is an int and holds whole numbers only, so any
-        /// fractional part must be dropped before it can be stored here.
+        /// be told apart from that value.
         /// </summary>
         public DateTime Timestamp { get; set; }
     }
