@@ -89,7 +89,6 @@ namespace IxreNex.SATWebServices
 		/// </summary>
 		public void AddNewFiel(FielRow fiel)
 		{
-			string cryptPassword = string.Empty;
 			string decryptedPass = string.Empty;
 			try
 			{
@@ -103,14 +102,13 @@ namespace IxreNex.SATWebServices
 			catch (Exception e) when (!(e is CommonException ce) || ce.Code == 220504)
 			{
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, fiel.Password);
-				cryptPassword = EncryptAndDecrypt.Encrypt(fiel.Password);
-				fiel.Password = cryptPassword;
+				fiel.Password = EncryptAndDecrypt.Encrypt(fiel.Password);
 			}
 			try
 			{
 				// Storage failures do not throw; they raise LocalStorageErrorEventHandler, so a
 				// caller with no subscriber never learns the save failed.
-				_localStorage.Save((object)fiel);
+				_localStorage.Save(fiel);
 			}
 			catch (Exception e)
 			{
@@ -155,7 +153,6 @@ namespace IxreNex.SATWebServices
 		/// </summary>
 		public void UpdateDataFiel(FielRow fiel)
 		{
-			string cryptPassword = string.Empty;
 			string decryptedPass = string.Empty;
 			try
 			{
@@ -165,14 +162,13 @@ namespace IxreNex.SATWebServices
 			catch (Exception e) when (!(e is CommonException ce) || ce.Code == 220504)
 			{
 				ValidateRFCAndCertificate(fiel.Id, fiel.CertificateFullPath, fiel.KeyFullPath, fiel.Password);
-				cryptPassword = EncryptAndDecrypt.Encrypt(fiel.Password);
-				fiel.Password = cryptPassword;
+				fiel.Password = EncryptAndDecrypt.Encrypt(fiel.Password);
 			}
 
 
 			try
 			{
-				_localStorage.Update((object)fiel);
+				_localStorage.Update(fiel);
 			}
 			catch (Exception e)
 			{
@@ -188,7 +184,6 @@ namespace IxreNex.SATWebServices
 
 		public void DeleteDataFiel(string RFC)
 		{
-			string edata = string.Empty;
 			try
 			{
 				if (string.IsNullOrWhiteSpace(RFC))
@@ -254,7 +249,7 @@ namespace IxreNex.SATWebServices
 		{
 			try
 			{
-				_LocalStorageRequest.Save((object)data);
+				_LocalStorageRequest.Save(data);
 			}
 			catch (Exception e)
 			{
@@ -293,8 +288,7 @@ namespace IxreNex.SATWebServices
 				// The stored row is a string that is converted to RequestRow; any cast or
 				// conversion failure raises the error event and returns null.
 				edata = (string)this._LocalStorageRequest.GetData(Id);
-				RequestRow reqRow = edata.ToType<RequestRow>(typeof(RequestRow)) as RequestRow;
-				return reqRow;
+				return edata.ToType<RequestRow>(typeof(RequestRow)) as RequestRow;
 			}
 			catch (Exception e)
 			{
@@ -358,8 +352,7 @@ namespace IxreNex.SATWebServices
 				{
 					foreach (var item in response)
 					{
-						RequestRow rr = item.ToType<RequestRow>(typeof(RequestRow)) as RequestRow;
-						reqData.Add(rr);
+						reqData.Add(item.ToType<RequestRow>(typeof(RequestRow)) as RequestRow);
 					}
 				}
 			}
@@ -400,8 +393,7 @@ namespace IxreNex.SATWebServices
 			try
 			{
 				CFDISATPlatformService client = new CFDISATPlatformService();
-				string res = client.SendCertificateRequest(requestParams);
-				ret.OperationID = res;
+				ret.OperationID = client.SendCertificateRequest(requestParams);
 			}
 			catch (AggregateException ex1)
 			{
