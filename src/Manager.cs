@@ -34,7 +34,7 @@ namespace IxreNex.SATWebServices
 	{
 		private static volatile Manager _instance;
 		private ILocalStorage _localStorage;
-		private QueryData _LocalStorageRequest;
+		private QueryData _localStorageRequest;
 		private IScheduler _scheduler;
 
 		private JsonContent _jsonContent;
@@ -76,7 +76,7 @@ namespace IxreNex.SATWebServices
 		public Manager()
 		{
 			_localStorage = new FIELData();
-			_LocalStorageRequest = new QueryData();
+			_localStorageRequest = new QueryData();
 		}
 
 
@@ -242,14 +242,14 @@ namespace IxreNex.SATWebServices
 		#region Local Storage
 		public int GetNewId()
 		{
-			return _LocalStorageRequest.CreateNextId();
+			return _localStorageRequest.CreateNextId();
 		}
 
 		public void AddNewRequest(string data)
 		{
 			try
 			{
-				_LocalStorageRequest.Save(data);
+				_localStorageRequest.Save(data);
 			}
 			catch (Exception e)
 			{
@@ -267,7 +267,7 @@ namespace IxreNex.SATWebServices
 		{
 			try
 			{
-				this._LocalStorageRequest.Save(data);
+				this._localStorageRequest.Save(data);
 			}
 			catch (Exception e)
 			{
@@ -287,7 +287,7 @@ namespace IxreNex.SATWebServices
 			{
 				// The stored row is a string that is converted to RequestRow; any cast or
 				// conversion failure raises the error event and returns null.
-				edata = (string)this._LocalStorageRequest.GetData(Id);
+				edata = (string)this._localStorageRequest.GetData(Id);
 				return edata.ToType<RequestRow>(typeof(RequestRow)) as RequestRow;
 			}
 			catch (Exception e)
@@ -307,7 +307,7 @@ namespace IxreNex.SATWebServices
 		{
 			try
 			{
-				this._LocalStorageRequest.Update(data);
+				this._localStorageRequest.Update(data);
 			}
 			catch (Exception e)
 			{
@@ -325,7 +325,7 @@ namespace IxreNex.SATWebServices
 		{
 			try
 			{
-				this._LocalStorageRequest.Delete(Id);
+				this._localStorageRequest.Delete(Id);
 			}
 			catch (Exception e)
 			{
@@ -347,7 +347,7 @@ namespace IxreNex.SATWebServices
 			List<RequestRow> reqData = new List<RequestRow>();
 			try
 			{
-				var response = _LocalStorageRequest.GetAllDataByRfc(RfcForDownloads);
+				var response = _localStorageRequest.GetAllDataByRfc(RfcForDownloads);
 				if (response != null && response.Any())
 				{
 					foreach (var item in response)
@@ -415,8 +415,8 @@ namespace IxreNex.SATWebServices
 			PollingResponse ret = new PollingResponse();
 			try
 			{
-				WSSATCFDI q = new WSSATCFDI();
-				q.Polling(pollingParams);
+				WSSATCFDI queryServices = new WSSATCFDI();
+				queryServices.Polling(pollingParams);
 			}
 			catch (Exception e)
 			{
@@ -507,8 +507,8 @@ namespace IxreNex.SATWebServices
 
 			// Checks run in order and stop at the first failure: blank RFC, not an e-signature
 			// certificate, RFC mismatch, wrong password, expired.
-			var fmg = new ComponentManager();
-			var cerDetails = fmg.getCertificateDetails(Convert.ToBase64String(cer), true);
+			var componentManager = new ComponentManager();
+			var cerDetails = componentManager.getCertificateDetails(Convert.ToBase64String(cer), true);
 
 
 			if (!cerDetails.IsFiel)
@@ -521,8 +521,8 @@ namespace IxreNex.SATWebServices
 			}
 			// Signing a fixed sample string is how the key password is tested; any error from Sign
 			// is reported as a wrong password.
-			ActionResult ar = fmg.Sign(cer, key, password, "demo string");
-			if (ar?.Error != null)
+			ActionResult signResult = componentManager.Sign(cer, key, password, "demo string");
+			if (signResult?.Error != null)
 			{
 				throw new CommonException(220504, "La contraseña ingresada es incorrecta");
 			}

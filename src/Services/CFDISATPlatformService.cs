@@ -130,12 +130,12 @@ namespace IxreNex.SATWebServices.Services
 				var jsons = files.Where(p => p.Contains(".json"));
 				foreach (var j in jsons)
 				{
-					byte[] dataj = System.IO.File.ReadAllBytes(j);
-					var resl = System.Text.Encoding.UTF8.GetString(dataj);
+					byte[] jsonBytes = System.IO.File.ReadAllBytes(j);
+					var json = System.Text.Encoding.UTF8.GetString(jsonBytes);
 					// Each JSON file must hold an array of Metadata. A file that deserializes to
 					// null makes AddRange throw.
-					var mtdDto = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Metadata>>(resl);
-					metadatas.AddRange(mtdDto);
+					var fileMetadata = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Metadata>>(json);
+					metadatas.AddRange(fileMetadata);
 				}
 
 				try
